@@ -73,7 +73,7 @@ namespace Plugin.App.Wpf.Views
                     .DisposeWith(disposable);
                 
                 this.WhenAnyObservable(x => x.ViewModel!.SaveConfigCommand.IsExecuting)
-                    .BindTo(this, x => x.Visibility, new TrueToHiddenConverter())
+                    .BindTo(this, x => x.Visibility, null, new TrueToHiddenConverter())
                     .DisposeWith(disposable);
                 
                 this.BindCommand(ViewModel, x => x.CloseCommand, x => x.CloseButton)
