@@ -9,10 +9,7 @@ namespace Plugin.Sdk.Services
     /// <typeparam name="T">Тип настроек.</typeparam>
     public class ConfigurationService<T> where T : new()
     {
-        /// <summary>
-        /// Путь к файлу настроек.
-        /// </summary>
-        public string FilePath { get; set; } = Path.Combine(
+        private readonly string _filePath = Path.Combine(
             Path.GetDirectoryName(typeof(ConfigurationService<T>).Assembly.Location), "Settings", typeof(T).Name + ".json");
 
         /// <summary>
@@ -20,7 +17,7 @@ namespace Plugin.Sdk.Services
         /// </summary>
         public T Load()
         {
-            return File.Exists(FilePath) ? JsonConvert.DeserializeObject<T>(File.ReadAllText(FilePath)) : new T();
+            return File.Exists(_filePath) ? JsonConvert.DeserializeObject<T>(File.ReadAllText(_filePath)) : new T();
         }
 
         /// <summary>
@@ -28,8 +25,8 @@ namespace Plugin.Sdk.Services
         /// </summary>
         public void Save(T value)
         {
-            Directory.CreateDirectory(Path.GetDirectoryName(FilePath));
-            File.WriteAllText(FilePath, JsonConvert.SerializeObject(value, Formatting.Indented));
+            Directory.CreateDirectory(Path.GetDirectoryName(_filePath));
+            File.WriteAllText(_filePath, JsonConvert.SerializeObject(value, Formatting.Indented));
         }
     }
 }

@@ -73,7 +73,7 @@ namespace Oem.Client.Services
                 client.Headers["Content-Type"] = "application/json";
                 client.Headers["X-Key-Id"] = config.KeyId ?? string.Empty;
                 client.Headers["X-Secret-Key"] = config.SecretKey ?? string.Empty;
-                var uri = new Uri(new Uri(host), path);
+                var uri = new Uri(host.TrimEnd('/') + "/" + path);
                 try
                 {
                     return JObject.Parse(body == null ? client.DownloadString(uri) : client.UploadString(uri, JsonConvert.SerializeObject(body)));
