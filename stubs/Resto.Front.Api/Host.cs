@@ -45,10 +45,10 @@ namespace Resto.Front.Api.Host
         public List<string> Warnings { get; } = new List<string>();
 
         public IDisposable AddButtonToPluginsMenu(string caption, Action<(IViewManager vm, IReceiptPrinter printer)> callback) =>
-            Add(PluginsMenu, (caption, e => callback(e)));
+            Add(PluginsMenu, (caption, callback));
 
         public IDisposable AddButtonToOrderEditScreen(string caption, Action<(IOrder order, IOperationService os, IViewManager vm)> callback) =>
-            Add(OrderEditScreen, (caption, e => callback(e)));
+            Add(OrderEditScreen, (caption, callback));
 
         public IDisposable RegisterChequeTaskProcessor(IChequeTaskProcessor processor) => Add(Processors, processor);
 

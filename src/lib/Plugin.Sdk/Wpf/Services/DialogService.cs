@@ -49,7 +49,7 @@ namespace Plugin.Sdk.Wpf.Services
         {
             Invoke(() =>
             {
-                var window = CreateWindow(title, null);
+                var window = CreateWindow(title);
                 var screen = new AppRouterScreen(window);
                 var viewModel = _scope.Resolve<TViewModel>(parameters.Append(TypedParameter.From<IScreen>(screen)));
                 var view = ViewLocator.Current.ResolveView(viewModel)
@@ -79,7 +79,7 @@ namespace Plugin.Sdk.Wpf.Services
                     keys.Children.Add(button);
                 }
 
-                var window = CreateWindow(title, null);
+                var window = CreateWindow(title);
                 window.Content = CreatePanel(window, description, new UIElement[] { input, keys },
                     (okText ?? "OK", () => result = input.Text), (cancelText ?? "Отмена", null));
                 window.ShowDialog();
@@ -92,7 +92,7 @@ namespace Plugin.Sdk.Wpf.Services
         {
             Invoke(() =>
             {
-                var window = CreateWindow(title, null);
+                var window = CreateWindow(title);
                 window.Content = CreatePanel(window, message, new UIElement[0], (buttonText, null));
                 window.ShowDialog();
             });
@@ -111,7 +111,7 @@ namespace Plugin.Sdk.Wpf.Services
                     TextWrapping = TextWrapping.Wrap,
                     Margin = new Thickness(0, 5, 0, 5),
                 });
-                var window = CreateWindow(title, null);
+                var window = CreateWindow(title);
                 window.Content = CreatePanel(window, description, lines.ToArray(), (closeText, null));
                 window.ShowDialog();
             });
@@ -158,12 +158,11 @@ namespace Plugin.Sdk.Wpf.Services
             _dispatcher = dispatcher;
         }
 
-        private Window CreateWindow(string title, object content)
+        private Window CreateWindow(string title)
         {
             var window = new Window
             {
                 Title = title ?? string.Empty,
-                Content = content,
                 MinWidth = 420,
                 SizeToContent = SizeToContent.WidthAndHeight,
                 WindowStartupLocation = WindowStartupLocation.CenterScreen,
