@@ -97,11 +97,12 @@ namespace Plugin.Tests
         }
 
         [Theory]
-        [InlineData(true, true, true)]
-        [InlineData(false, true, true)]
-        [InlineData(true, false, true)]
-        [InlineData(true, true, false)]
-        public void DiagnosticsCheckHostsPaymentTypeAndUser(bool serverUp, bool bonusType, bool user)
+        [InlineData(true, true, true, "")]
+        [InlineData(false, true, true, "")]
+        [InlineData(true, false, true, "")]
+        [InlineData(true, true, false, "")]
+        [InlineData(true, true, true, "wrong/")]
+        public void DiagnosticsCheckHostsPaymentTypeAndUser(bool serverUp, bool bonusType, bool user, string registrationPath)
         {
             if (!serverUp)
             {
@@ -109,12 +110,16 @@ namespace Plugin.Tests
                 _server = null;
             }
 
+            // A registration host with a wrong path answers the ping with an error status: the host is unavailable.
+            _config.Save(new OemConfig { ProcessingHost = _url, RegistrationHost = _url + registrationPath, KeyId = "till-1", SecretKey = "secret-1" });
+
             Start(user, bonusType);
             _host.PressPluginsMenuButton("Диагностика Биржа Бонусов");
 
             var items = TestDialogService.Diagnostics;
-            Assert.Equal(new[] { serverUp, serverUp, bonusType, user }, items.Select(i => i.Success));
+            Assert.Equal(new[] { serverUp && registrationPath == "", serverUp, bonusType, user }, items.Select(i => i.Success));
             Assert.All(items, i => Assert.Equal(i.Success, string.IsNullOrEmpty(i.Description)));
+            Assert.All(items.Take(2).Where(i => !i.Success), i => Assert.Contains("недоступен", i.Description));
         }
 
         [Fact]

@@ -55,7 +55,7 @@ namespace Oem.Client.Services
                 Send(config, host, "ping", null);
                 return true;
             }
-            catch (WebException)
+            catch (Exception) when (!string.IsNullOrEmpty(host))
             {
                 return false;
             }
