@@ -111,7 +111,9 @@ namespace Plugin.Tests
             }
 
             // A registration host with a wrong path answers the ping with an error status: the host is unavailable.
-            _config.Save(new OemConfig { ProcessingHost = _url, RegistrationHost = _url + registrationPath, KeyId = "till-1", SecretKey = "secret-1" });
+            var config = _config.Load();
+            config.RegistrationHost += registrationPath;
+            _config.Save(config);
 
             Start(user, bonusType);
             _host.PressPluginsMenuButton("Диагностика Биржа Бонусов");
