@@ -148,6 +148,6 @@ namespace Plugin.App.Wpf.ViewModels.Configs
             });
         }, RxApp.MainThreadScheduler);
 
-        internal bool CanSaveConfig(string userToken) => !string.IsNullOrEmpty(userToken);
+        internal bool CanSaveConfig(string processingHost) => !string.IsNullOrEmpty(processingHost);
     }
 }
