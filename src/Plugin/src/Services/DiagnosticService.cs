@@ -166,8 +166,7 @@ namespace Plugin.App.Services
 
             try
             {
-                var pinValue = _constantsService.IikoUserPin;
-                _operationService.AuthenticateByPin(pinValue);
+                _operationService.AuthenticateByPin(_constantsService.IikoUserPin);
 
                 return new DiagnosticItem
                 {

@@ -79,8 +79,7 @@ namespace Plugin.App.Services
             
             _logger.Debug("Вручную было введено значение: {Code}", input);
             
-            input = input?.Length >= 6 ? input : null;
-            return input;
+            return input?.Length >= 6 ? input : null;
         }
 
         public void ShowConfiguration()
